@@ -141,12 +141,13 @@ namespace Vibra
             }
             navString = GetExitNavString();
             // An empty string means the page was not opened by the test sequence, so no forward
-            // navigation happens.
+            // navigation happens and the page goes back instead; a GoBack requested after the
+            // Navigate would replace it.
             if (navString.Length > 0)
             {
                 NavigationService.Navigate(new Uri(navString, UriKind.Relative));
             }
-            if (NavigationService.CanGoBack == true)
+            else if (NavigationService.CanGoBack == true)
             {
                 NavigationService.GoBack();
             }
