@@ -131,8 +131,8 @@ namespace Vibra
         {
             string navString = null;
 
-            // if vibrating (not paused), stop first
-            if (bPaused == false)
+            // once started, whether vibrating or paused, stop first
+            if (bFirstStart == false)
             {
                 // Stop sets the shutdown event and waits for the worker thread to finish before
                 // navigation continues.
