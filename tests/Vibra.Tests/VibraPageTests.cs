@@ -65,7 +65,7 @@ namespace Vibra.Tests
         }
 
         [Fact]
-        public void DoneInTheSequenceStopsTheWorkerAndShowsPassFail()
+        public void DoneInTheSequenceShowsPassFail()
         {
             Go(Other);
             Go(Sequence);
