@@ -56,7 +56,7 @@ namespace Vibra
         {
             // Holds a one-second duration, which is passed on each loop pass to
             // VibrateController.Start.
-            TimeSpan twoSec = new TimeSpan(0, 0, 1);
+            TimeSpan oneSec = new TimeSpan(0, 0, 1);
 
             do
             {
@@ -65,7 +65,7 @@ namespace Vibra
                 {
                     break;
                 }
-                vc.Start(twoSec);
+                vc.Start(oneSec);
             }
             while (true);
         }
